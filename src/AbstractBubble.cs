@@ -326,7 +326,7 @@ public class AbstractBubble : MonoBehaviour
 		pointsMesh.color = c;
 	}
 	
-	public virtual IEnumerator startDestruction (float delay, bool playAnimation, ScoreHandler.SCORETYPE scoreType)
+	public virtual IEnumerator startDestruction (float delay, bool playAnimation = true, ScoreHandler.SCORETYPE scoreType = ScoreHandler.SCORETYPE.DEFAULT)
 	{
 		inDestruction = true;
 		render.sortingLayerName = "Destroyed";

@@ -33,7 +33,7 @@ public class Block : Bubble
 		}
 	}
 	
-	public override IEnumerator startDestruction (float delay, bool playAnimation, ScoreHandler.SCORETYPE scoreType)
+	public override IEnumerator startDestruction (float delay, bool playAnimation = true, ScoreHandler.SCORETYPE scoreType = ScoreHandler.SCORETYPE.DEFAULT)
 	{
 		GameManager.Instance.removeBlock (this);
 		

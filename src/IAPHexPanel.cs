@@ -26,7 +26,7 @@ public class IAPHexPanel : AbstractIAPPanel {
         addValueLabel.text = item.amount.ToString();
 
         // Real-money items return early, so the ad-item colours below never apply to them.
-        if(item.type == IAPItem.IAPItemType.Money)
+        if(item.type == IAPItem.IAPItemType.Hex)
         {
             priceLabel.text = item.realMoneyPrize;
 

@@ -33,6 +33,7 @@ public class MixedMode : GameMode {
 
 	public override void run() {
 		round = new RoundStats();
+		round.init();
 
 		eventRoutineRunning = false;
 		currentEventDelay = startEventDelay;

@@ -122,7 +122,7 @@ public class RoundStats
 		return this.endTime - this.startTime;
 	}
 	
-	public void logEvent (RoundEventType type, BubbleColor color, int amount)
+	public void logEvent (RoundEventType type, BubbleColor color = BubbleColor.auto, int amount = 1)
 	{
 		// Both POP and UNCONNECTED count as destroyed bubbles and add to the per-color totals.
 		if (type == RoundEventType.POP || type == RoundEventType.UNCONNECTED) {

@@ -6,7 +6,7 @@ public static class StringHelper
     /// Inserts a space every three digits, counting from the right, so "1234567" becomes "1 234
     /// 567".
     /// </summary>
-    public static string addTSDSpace(string number)
+    public static string addTSDSpace(this string number)
     {
         // Inserting from right to left keeps the earlier indices valid. A string of three
         // characters or fewer is returned unchanged.
