@@ -163,6 +163,7 @@ public class PopUpHandler : AbstractPopUpHandler
         }
 
         canvasGroup.alpha = 0.0f;
+        currentlyOpened = false;
         closePopUp();
     }
 }
