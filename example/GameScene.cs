@@ -126,7 +126,10 @@ public static class GameScene
 
 		UIHandler uiHandler = world("UIHandler", null).AddComponent<UIHandler>();
 		Shop shop = world("Shop", null).AddComponent<Shop>();
-		ScoreHandler score = world("ScoreHandler", null).AddComponent<ScoreHandler>();
+		// The score handler sits on the HUD: hidden and shown again, its text jumps to the real total.
+		GameObject inGameUI = uiHandler.inGameUI = ui("InGameUI", canvas);
+		uiHandler.HUD = ui("HUD", inGameUI.transform);
+		ScoreHandler score = uiHandler.HUD.AddComponent<ScoreHandler>();
 		score.destructionCircleProgressBar = buildProgressBar();
 		ItemsHandler items = world("ItemsHandler", null).AddComponent<ItemsHandler>();
 		AudioHandler audio = world("AudioHandler", null).AddComponent<AudioHandler>();
@@ -164,8 +167,6 @@ public static class GameScene
 		button("Exit", uiHandler.mainMenu.transform, "exit", send("UIHandler", "quit"));
 
 		// In-game UI: the HUD with the score and the item buttons, the pause button and the in-game menus
-		GameObject inGameUI = uiHandler.inGameUI = ui("InGameUI", canvas);
-		uiHandler.HUD = ui("HUD", inGameUI.transform);
 		score.scoreText = text("Score", uiHandler.HUD.transform);
 		score.addToScoreText = text("AddToScore", uiHandler.HUD.transform);
 		score.hexatizedText = text("Hexatized", uiHandler.HUD.transform);

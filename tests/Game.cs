@@ -1,0 +1,74 @@
+using System;
+using System.IO;
+using System.Text;
+using UnityEngine;
+
+[assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
+
+/// <summary>
+/// A launch of the game as the start makes it (GameScene, Commands), with its prefs in a file of
+/// its own and what it prints collected.
+/// </summary>
+public sealed class Game
+{
+	public readonly string PrefsFile = Path.GetTempFileName();
+	readonly StringWriter output = new StringWriter();
+	readonly bool withTests;
+	Commands commands;
+
+	/// <summary>A returning player: the beginner and item tutorials were shown before.</summary>
+	public static readonly (string, int)[] Veteran = { ("didShowBeginnersTut", 1), ("didShowItemTut", 1) };
+
+	public Game(bool withTests = false, params (string key, int value)[] prefs)
+	{
+		this.withTests = withTests;
+		PlayerPrefs.UseFile(PrefsFile);
+		foreach (var (key, value) in prefs)
+			PlayerPrefs.SetInt(key, value);
+		PlayerPrefs.Save();
+		Launch();
+	}
+
+	public Game(params (string key, int value)[] prefs) : this(false, prefs) { }
+
+	/// <summary>A (new) launch from the prefs file, with fixed random numbers.</summary>
+	public void Launch()
+	{
+		Console.SetOut(output);
+		UnityEngine.Random.InitState(7);
+		GameScene.Launch(PrefsFile, withTests);
+		commands = new Commands(output);
+	}
+
+	/// <summary>Ends the app as the start does at the end of its input, and launches it again.</summary>
+	public void Relaunch()
+	{
+		PlayerPrefs.Save();
+		Launch();
+	}
+
+	/// <summary>Runs the commands, one a line, and answers what was printed meanwhile.</summary>
+	public string Do(string script)
+	{
+		int start = output.GetStringBuilder().Length;
+		foreach (string line in script.Split('\n'))
+			commands.Run(line);
+		return output.GetStringBuilder().ToString(start, output.GetStringBuilder().Length - start);
+	}
+
+	public string Screen => Do("show");
+
+	/// <summary>Turns the cluster by dragging up or down on the right half of the screen.</summary>
+	public void Turn(float degrees)
+	{
+		// On the right half a drag up turns anticlockwise, 50 degrees a world unit (plus a small
+		// cubic term); a world unit is 128 pixels.
+		int steps = (int)Math.Ceiling(Math.Abs(degrees) / 5f);
+		float pixels = degrees / steps / 50f * 128f;
+		float y = 640f - steps * pixels / 2f;
+		var script = new StringBuilder(FormattableString.Invariant($"press 600 {y}\n"));
+		for (int i = 1; i <= steps; i++)
+			script.Append(FormattableString.Invariant($"move 600 {y + i * pixels}\n"));
+		Do(script.Append("release").ToString());
+	}
+}
