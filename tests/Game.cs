@@ -71,4 +71,27 @@ public sealed class Game
 			script.Append(FormattableString.Invariant($"move 600 {y + i * pixels}\n"));
 		Do(script.Append("release").ToString());
 	}
+
+	/// <summary>
+	/// A round in which nothing spawns on its own: the mode's routines stopped and the cluster
+	/// emptied and still, as the game's own test harness does.
+	/// </summary>
+	public void Quiet()
+	{
+		Do("click play\nwait 1");
+		GameManager.Instance.currentMode.StopAllCoroutines();
+		BubblesHandler.Instance.reset(true);
+		BubblesHandler.Instance.automaticSpawn = false;
+		BubblesHandler.Instance.randomSpawnAngle = false;
+		BubblesHandler.Instance.transform.eulerAngles = Vector3.zero;
+	}
+
+	/// <summary>Sends one bubble in from the rim at the angle and lets it dock.</summary>
+	public void Spawn(BubbleColor color, float degrees)
+	{
+		BubblesHandler.Instance.spawnColor = color;
+		BubblesHandler.Instance.spawnAngle = degrees * Mathf.Deg2Rad;
+		BubblesHandler.Instance.spawn();
+		Do("wait 5");
+	}
 }

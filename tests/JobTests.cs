@@ -268,15 +268,18 @@ public class JobTests
 	public void TheStatisticsScreenCountsTheRounds()
 	{
 		Game game = new Game(Game.Veteran);
-		game.Do("click play");
+		// Time in the menu before the round does not count as time played.
+		game.Do("wait 100\nclick play");
 		until(game, () => SecondChanceMenu.Instance.isOpen, 150);
 		game.Do("click skip\nwait 3\nclick menu\nclick trophies\nclick statistics");
 		string screen = game.Screen;
-		Assert.Contains("BestScore: " + PlayerPrefs.GetString("HighScore").ToString(), screen);
+		Assert.Contains("BestScore: " + PlayerPrefs.GetString("HighScore").addTSDSpace(), screen);
 		Assert.Contains("BubblesPopped: " + PlayerPrefs.GetInt("BubblePopCount"), screen);
 		Assert.True(PlayerPrefs.GetInt("BubblePopCount") > 0);
 		Assert.Contains("GamesPlayed: 1", screen);
-		Assert.Contains("TimePlayed: 0 分钟", screen);
+		float played = PlayerPrefs.GetFloat("PlayTimeTotal");
+		Assert.InRange(played, 30, Time.time - 99);
+		Assert.Contains("TimePlayed: " + (played <= 60 ? 0 : (int)played / 60) + " 分钟", screen);
 	}
 
 	[Fact]

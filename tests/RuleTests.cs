@@ -1,0 +1,136 @@
+using System.Linq;
+using GooglePlayGames;
+using Soomla.Store;
+using UnityEngine;
+using Xunit;
+
+/// <summary>The rules that the jobs rest on: groups, loose bubbles, jokers, bombs, prices, rounds.</summary>
+public class RuleTests
+{
+	static int docked() => BubblesHandler.Instance.bubbles.Count(b => b != null && b.hasCollided && !b.inDestruction);
+
+	[Fact]
+	public void AGroupOfThreePopsAndABubbleHeldOnlyByItFalls()
+	{
+		Game game = new Game(Game.Veteran);
+		game.Quiet();
+		game.Spawn(BubbleColor.violet, 240);
+		game.Spawn(BubbleColor.blue, 0);
+		game.Spawn(BubbleColor.blue, 60);
+		game.Spawn(BubbleColor.white, 0);
+		Assert.Equal(4, docked());
+		Assert.Equal(0, ScoreHandler.Instance.getScore());
+
+		game.Spawn(BubbleColor.blue, 120);
+		game.Do("wait 1");
+		// Three blues at 25 points each, and the white that hung on them at 25.
+		Assert.Equal(100, ScoreHandler.Instance.getScore());
+		Assert.Equal(BubbleColor.violet, BubblesHandler.Instance.bubbles.Single(b => b != null && b.hasCollided).color);
+	}
+
+	[Fact]
+	public void AGroupOfFiveLeavesABombThatExplodes()
+	{
+		Game game = new Game(Game.Veteran);
+		game.Quiet();
+		game.Spawn(BubbleColor.violet, 240);
+		game.Spawn(BubbleColor.blue, 0);
+		game.Spawn(BubbleColor.blue, 0);
+		game.Spawn(BubbleColor.blue, 120);
+		game.Spawn(BubbleColor.blue, 120);
+		game.Spawn(BubbleColor.white, 180);
+		BubblesHandler.Instance.spawnColor = BubbleColor.blue;
+		BubblesHandler.Instance.spawnAngle = 60 * Mathf.Deg2Rad;
+		BubblesHandler.Instance.spawn();
+		game.Do("wait 4");
+		Assert.Equal(125, ScoreHandler.Instance.getScore());
+		Assert.Contains(BubblesHandler.Instance.bubbles, b => b is Bomb && b != null);
+
+		game.Do("wait 4");
+		// The bomb scores 100 and takes its neighbours with it, the white among them.
+		Assert.DoesNotContain(BubblesHandler.Instance.bubbles, b => b is Bomb && b != null);
+		Assert.Equal(225, ScoreHandler.Instance.getScore());
+		Assert.Equal(1, docked());
+	}
+
+	[Fact]
+	public void AJokerTakesTheColourOfTheBiggestNeighbouringGroup()
+	{
+		Game game = new Game(Game.Veteran);
+		game.Quiet();
+		game.Spawn(BubbleColor.blue, 0);
+		game.Spawn(BubbleColor.blue, 60);
+		game.Spawn(BubbleColor.white, 180);
+		BubblesHandler.Instance.spawnAngle = 120 * Mathf.Deg2Rad;
+		BubblesHandler.Instance.spawnColor = BubbleColor.joker;
+		BubblesHandler.Instance.spawn();
+		Joker joker = BubblesHandler.Instance.bubbles.OfType<Joker>().Single();
+		game.Do("wait 5.5");
+		Assert.Equal(BubbleColor.blue, joker.color);
+		Assert.Equal(75, ScoreHandler.Instance.getScore());
+		Assert.Equal(1, docked());
+	}
+
+	[Fact]
+	public void ClearingTheBoardGivesTheBonusAndANewPattern()
+	{
+		Game game = new Game(Game.Veteran);
+		game.Quiet();
+		game.Spawn(BubbleColor.orange, 0);
+		game.Spawn(BubbleColor.orange, 60);
+		game.Spawn(BubbleColor.orange, 120);
+		Assert.Equal(75 + 3000, ScoreHandler.Instance.getScore());
+		Assert.Contains("hexatized / <color=#FFBE3C>+ 3000 bonus</color>", game.Screen);
+		game.Do("wait 10");
+		Assert.True(docked() > 0);
+	}
+
+	[Fact]
+	public void WithTooFewCoinsThePopUpLeadsToTheCoinPacks()
+	{
+		Game game = new Game(("StartCounter", 1));
+		game.Do("click store\nclick items\nclick 5 joker bursts\nwait 0.5");
+		Assert.Contains("PopUpText: 哎呀，好像你 / 不能买这个东西 / 去获取更多的金币.", game.Screen);
+		Assert.Equal(0, StoreInventory.GetItemBalance("joker_spawn"));
+		Assert.Contains("toggle coins [on]", game.Do("click 获取金币\nwait 0.5\nshow"));
+	}
+
+	[Fact]
+	public void BoostsGetDearerAndStopAtTheirCap()
+	{
+		Game game = new Game(("StartCounter", 1), ("didGetFreeBoostAmount", 5), ("ColorScoreblue", 45), ("ColorScorewhite", 100));
+		string store = game.Do("click store\nclick boosts\nshow");
+		Assert.Contains("button Blue bonus | + 5 个 | 45 | /100 | 60", store);
+		Assert.Contains("button White bonus | maximum / boost | 100 | /100 (disabled)", store);
+	}
+
+	[Fact]
+	public void ARoundCountsOnceAndASecondMissEndsItWithoutAnotherOffer()
+	{
+		Game game = new Game(Game.Veteran);
+		game.Do("click play");
+		for (int i = 0; i < 150 && !SecondChanceMenu.Instance.isOpen; i++)
+			game.Do("wait 1");
+		game.Do("wait 3\nclick continue for 20 coins");
+		for (int i = 0; i < 300 && !GameManager.Instance.gameOver; i++)
+			game.Do("wait 1");
+		Assert.True(GameManager.Instance.gameOver);
+		Assert.False(SecondChanceMenu.Instance.isOpen);
+
+		game.Do("wait 3\nclick play again\nwait 1");
+		Assert.Equal(1, PlayerPrefs.GetInt("RoundsPlayed"));
+	}
+
+	[Fact]
+	public void SignedInToPlayGamesARoundsProgressUnlocksAchievementsForCoins()
+	{
+		Game game = new Game(Game.Veteran);
+		PlayGamesPlatform.Instance.SignInForTest();
+		game.Do("click play");
+		for (int i = 0; i < 150 && !SecondChanceMenu.Instance.isOpen; i++)
+			game.Do("wait 1");
+		game.Do("click skip\nwait 3");
+		Assert.Contains("achievements unlocked / <color=#FFBE3C>Reward:", game.Screen);
+		Assert.True(StoreInventory.GetItemBalance("hexatized_currency") >= 100 + 2 * 20);
+	}
+}
