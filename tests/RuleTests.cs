@@ -133,4 +133,20 @@ public class RuleTests
 		Assert.Contains("achievements unlocked / <color=#FFBE3C>Reward:", game.Screen);
 		Assert.True(StoreInventory.GetItemBalance("hexatized_currency") >= 100 + 2 * 20);
 	}
+
+	[Fact]
+	public void Past10000PointsBlocksComeInAndDockAsCollectors()
+	{
+		Game game = new Game(Game.Veteran);
+		game.Do("click play\nwait 10");
+		for (int i = 0; i < 3; i++)
+			ScoreHandler.Instance.addToScoreSingle(ScoreHandler.SCORETYPE.CLEAR, BubbleColor.auto);
+		MixedMode mode = (MixedMode)GameManager.Instance.currentMode;
+		for (int i = 0; i < 60 && !mode.blocks.Any(b => b != null && !b.isPositioning && b.hasCollided); i++)
+			game.Do("wait 1");
+		Block block = mode.blocks.First(b => b != null);
+		Assert.Equal(LayerMask.NameToLayer("Collector"), block.gameObject.layer);
+		Assert.False(block.GetComponent<CircleCollider2D>().isTrigger);
+		Assert.Contains("sprite bubble block", game.Screen);
+	}
 }

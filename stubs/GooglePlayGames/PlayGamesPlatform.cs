@@ -1,8 +1,7 @@
 // Stand-in for the Google Play Games plug-in (GooglePlayGames): the sign-in service. It is signed
-// out unless a test signs it in; signed in, it keeps achievement steps and event counts in memory
-// and has no quests.
+// out unless a test signs it in; signed in, increments succeed, no achievement is unlocked yet and
+// there are no quests.
 using System;
-using System.Collections.Generic;
 using GooglePlayGames.BasicApi;
 using GooglePlayGames.BasicApi.Quests;
 
@@ -12,13 +11,11 @@ namespace GooglePlayGames
 	{
 		static readonly PlayGamesPlatform instance = new PlayGamesPlatform();
 
-		readonly Dictionary<string, int> achievementSteps = new Dictionary<string, int>();
-		readonly HashSet<string> unlockedAchievements = new HashSet<string>();
 		bool signedIn;
 
 		PlayGamesPlatform()
 		{
-			Events = new EventsClient(this);
+			Events = new EventsClient();
 			Quests = new QuestsClient(this);
 		}
 
@@ -40,32 +37,20 @@ namespace GooglePlayGames
 		}
 
 		/// <summary>
-		/// Signed out: null. Signed in: the achievement's steps so far, unlocked only if a test
-		/// marked it so.
+		/// Signed out: null. Signed in: the achievement, not unlocked.
 		/// </summary>
 		public Achievement GetAchievement(string achievementId)
 		{
-			if (!signedIn || achievementId == null)
-				return null;
-			int steps;
-			achievementSteps.TryGetValue(achievementId, out steps);
-			return new Achievement(achievementId, steps, unlockedAchievements.Contains(achievementId));
+			return signedIn ? new Achievement() : null;
 		}
 
 		/// <summary>
-		/// Signed in: adds steps (not negative) and answers true. Signed out: answers false.
+		/// Signed in the increment succeeds; signed out it fails.
 		/// </summary>
 		public void IncrementAchievement(string achievementId, int steps, Action<bool> callback)
 		{
-			bool success = signedIn && achievementId != null && steps >= 0;
-			if (success)
-			{
-				int current;
-				achievementSteps.TryGetValue(achievementId, out current);
-				achievementSteps[achievementId] = (int)Math.Min((long)current + steps, int.MaxValue);
-			}
 			if (callback != null)
-				callback(success);
+				callback(signedIn);
 		}
 
 		/// <summary>
@@ -77,23 +62,11 @@ namespace GooglePlayGames
 		}
 
 		/// <summary>
-		/// Test switch: the platform reports this achievement as unlocked from now on.
-		/// </summary>
-		public void MarkAchievementUnlockedForTest(string achievementId)
-		{
-			unlockedAchievements.Add(achievementId);
-		}
-
-		/// <summary>
-		/// For the host, when a fresh launch is simulated: signs out and forgets achievement steps,
-		/// unlocks and event counts.
+		/// For the host, when a fresh launch is simulated: signs out.
 		/// </summary>
 		public static void ResetStandIn()
 		{
 			instance.signedIn = false;
-			instance.achievementSteps.Clear();
-			instance.unlockedAchievements.Clear();
-			instance.Events.Clear();
 		}
 	}
 }

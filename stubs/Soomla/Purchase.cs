@@ -20,17 +20,12 @@ namespace Soomla.Store
 	}
 
 	/// <summary>
-	/// Paid by taking amount from the balance of the item targetItemId (a currency or a good).
+	/// Paid with another item's balance; the game gives and takes such items itself.
 	/// </summary>
 	public class PurchaseWithVirtualItem : PurchaseType
 	{
-		internal string TargetItemId { get; private set; }
-		internal int Amount { get; private set; }
-
 		public PurchaseWithVirtualItem(string targetItemId, int amount)
 		{
-			TargetItemId = targetItemId;
-			Amount = amount;
 		}
 	}
 

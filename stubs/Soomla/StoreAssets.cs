@@ -103,13 +103,8 @@ namespace Soomla.Store
 	/// </summary>
 	public class VirtualCategory
 	{
-		internal string Name { get; private set; }
-		internal List<string> GoodItemIds { get; private set; }
-
 		public VirtualCategory(string name, List<string> goodItemIds)
 		{
-			Name = name;
-			GoodItemIds = goodItemIds;
 		}
 	}
 }

@@ -43,8 +43,7 @@ namespace Soomla.Store
 		}
 
 		/// <summary>
-		/// Real-money items go to the billing stand-in; items priced in another item are paid from
-		/// its balance.
+		/// Real-money items go to the billing stand-in.
 		/// </summary>
 		public static void BuyItem(string itemId)
 		{
@@ -59,17 +58,9 @@ namespace Soomla.Store
 			}
 
 			if (item.PurchaseType is PurchaseWithMarket)
-			{
 				Billing.Purchase(item);
-			}
-			else if (item.PurchaseType is PurchaseWithVirtualItem price)
-			{
-				buyWithVirtualItem(item, price);
-			}
 			else
-			{
-				UnityEngine.Debug.LogError("StoreInventory.BuyItem: " + itemId + " has no way to be paid");
-			}
+				UnityEngine.Debug.LogError("StoreInventory.BuyItem: " + itemId + " is not sold on the market; the game gives and takes such items itself");
 		}
 
 		/// <summary>
@@ -78,26 +69,6 @@ namespace Soomla.Store
 		internal static void GiveBought(PurchasableVirtualItem item)
 		{
 			changeBalance(item, 1);
-		}
-
-		static void buyWithVirtualItem(PurchasableVirtualItem item, PurchaseWithVirtualItem price)
-		{
-			VirtualItem target = SoomlaStore.FindItem(price.TargetItemId);
-			if (target == null || !hasBalance(target))
-			{
-				UnityEngine.Debug.LogError("StoreInventory.BuyItem: " + item.ItemId + " is priced in " + price.TargetItemId + ", which has no balance");
-				return;
-			}
-			int balance = readBalance(target);
-			if (balance < price.Amount)
-			{
-				UnityEngine.Debug.LogError("StoreInventory.BuyItem: " + item.ItemId + " costs " + price.Amount + " " + price.TargetItemId + " but the balance is " + balance);
-				return;
-			}
-
-			changeBalance(target, -(long)price.Amount);
-			GiveBought(item);
-			StoreEvents.RaiseItemPurchased(item, "");
 		}
 
 		static VirtualItem findOrLog(string itemId, string caller)
