@@ -23,6 +23,7 @@ public class JobTests
 		Assert.Equal(5, screen.Split('\n').Count(l => l.StartsWith("sprite bubble")));
 
 		game.Do("click store\nclick items\nclick 5 joker bursts");
+		Assert.Equal("10", ItemsHandler.Instance.jokerBurstText.text);
 		game.Relaunch();
 		Assert.Equal(2, PlayerPrefs.GetInt("StartCounter"));
 		Assert.Equal(60, StoreInventory.GetItemBalance("hexatized_currency"));

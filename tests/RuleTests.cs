@@ -149,4 +149,18 @@ public class RuleTests
 		Assert.False(block.GetComponent<CircleCollider2D>().isTrigger);
 		Assert.Contains("sprite bubble block", game.Screen);
 	}
+
+	[Fact]
+	public void BelowTheBestScoreTheGameOverOffersAFreeBooster()
+	{
+		Game game = new Game(Game.Veteran);
+		PlayerPrefs.SetString("HighScore", "1000000");
+		game.Do("click play");
+		for (int i = 0; i < 150 && !SecondChanceMenu.Instance.isOpen; i++)
+			game.Do("wait 1");
+		string screen = game.Do("click skip\nwait 4\nshow");
+		Assert.Contains("GameOverBestScore: 最高分  1 000 000", screen);
+		Assert.Contains("button get free booster", screen);
+		Assert.Contains("toggle boosts [on]", game.Do("click get free booster\nwait 0.5\nshow"));
+	}
 }
