@@ -430,7 +430,6 @@ namespace UnityEngine
 		{
 			GameObject go = new GameObject(source.name, source.transform is RectTransform ? new[] { typeof(RectTransform) } : Type.EmptyTypes);
 			go.layer = source.layer;
-			go.tag = source.tag;
 			go.activeSelfValue = source.activeSelfValue;
 			go.transform.copyLocal(source.transform);
 			map[source] = go;

@@ -110,7 +110,6 @@ namespace UnityEngine
 		public Color(float r, float g, float b) : this(r, g, b, 1) { }
 
 		public static Color white => new Color(1, 1, 1, 1);
-		public static Color black => new Color(0, 0, 0, 1);
 		public static Color blue => new Color(0, 0, 1, 1);
 		public static Color green => new Color(0, 1, 0, 1);
 		public static Color grey => new Color(0.5f, 0.5f, 0.5f, 1);

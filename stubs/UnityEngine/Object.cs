@@ -47,7 +47,6 @@ namespace UnityEngine
 		internal bool activeSelfValue = true;
 
 		public int layer;
-		public string tag = "Untagged";
 
 		public Transform transform { get; }
 

@@ -35,9 +35,7 @@ namespace UnityEngine
 
 	public static class Physics2D
 	{
-		public const int DefaultRaycastLayers = ~(1 << 2);
-
-		public static Collider2D[] OverlapCircleAll(Vector2 point, float radius, int layerMask = DefaultRaycastLayers)
+		public static Collider2D[] OverlapCircleAll(Vector2 point, float radius, int layerMask = ~0)
 		{
 			return Engine.colliders.Where(c => c.active && (layerMask & (1 << c.gameObject.layer)) != 0 && c.overlaps(point, radius)).ToArray();
 		}
@@ -47,7 +45,7 @@ namespace UnityEngine
 	{
 		static readonly Dictionary<string, int> layers = new Dictionary<string, int>
 		{
-			{ "Default", 0 }, { "Ignore Raycast", 2 }, { "UI", 5 }, { "CollidedBubble", 8 }, { "Collector", 9 }
+			{ "Default", 0 }, { "CollidedBubble", 8 }, { "Collector", 9 }
 		};
 
 		public static int NameToLayer(string layerName) => layers.TryGetValue(layerName, out int layer) ? layer : -1;

@@ -66,12 +66,6 @@ namespace UnityEngine
 			set => eulerAngles = value.eulerAngles;
 		}
 
-		public Quaternion localRotation
-		{
-			get => Quaternion.Euler(0, 0, localAngle);
-			set => localAngle = value.eulerAngles.z;
-		}
-
 		static Vector3 rotate(Vector3 v, float degrees)
 		{
 			float a = degrees * Mathf.Deg2Rad, c = Mathf.Cos(a), s = Mathf.Sin(a);
