@@ -58,6 +58,9 @@ public sealed class Game
 
 	public string Screen => Do("show");
 
+	/// <summary>All that was printed since the first launch.</summary>
+	public string Output => output.ToString();
+
 	/// <summary>Turns the cluster by dragging up or down on the right half of the screen.</summary>
 	public void Turn(float degrees)
 	{
@@ -93,5 +96,13 @@ public sealed class Game
 		BubblesHandler.Instance.spawnAngle = degrees * Mathf.Deg2Rad;
 		BubblesHandler.Instance.spawn();
 		Do("wait 5");
+	}
+
+	/// <summary>Runs the game a second at a time until the condition holds, at most the given seconds.</summary>
+	public bool Until(Func<bool> condition, int seconds = 150)
+	{
+		for (int i = 0; i < seconds && !condition(); i++)
+			Do("wait 1");
+		return condition();
 	}
 }

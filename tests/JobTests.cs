@@ -54,14 +54,6 @@ public class JobTests
 		Assert.Contains("Score: " + ScoreHandler.Instance.getScore().ToString().addTSDSpace(), game.Do("click resume\nshow"));
 	}
 
-	/// <summary>Runs the game until the condition holds, a second at a time, at most the given seconds.</summary>
-	static void until(Game game, System.Func<bool> condition, int seconds)
-	{
-		for (int i = 0; i < seconds && !condition(); i++)
-			game.Do("wait 1");
-		Assert.True(condition());
-	}
-
 	[Fact]
 	public void FiftyPopsStartTheDoubleScoreModeWithItsBar()
 	{
@@ -87,7 +79,7 @@ public class JobTests
 	{
 		Game game = new Game(("didShowBeginnersTut", 1));
 		game.Do("click play");
-		until(game, () => GameManager.Instance.outterCircleAnimator.isInDanger(), 120);
+		Assert.True(game.Until(() => GameManager.Instance.outterCircleAnimator.isInDanger(), 120));
 		string screen = game.Screen;
 		Assert.Contains("sound danger", screen);
 		Assert.Contains("ItemTutorialText", screen);
@@ -111,7 +103,7 @@ public class JobTests
 	{
 		Game game = new Game(Game.Veteran);
 		game.Do("click play");
-		until(game, () => SecondChanceMenu.Instance.isOpen, 150);
+		Assert.True(game.Until(() => SecondChanceMenu.Instance.isOpen));
 		string screen = game.Do("wait 3\nshow");
 		Assert.Contains("SecondChanceQuestion: 继续?", screen);
 		Assert.Contains("Countdown: ", screen);
@@ -129,7 +121,7 @@ public class JobTests
 	{
 		Game game = new Game(Game.Veteran);
 		game.Do("click play");
-		until(game, () => SecondChanceMenu.Instance.isOpen, 150);
+		Assert.True(game.Until(() => SecondChanceMenu.Instance.isOpen));
 		game.Do("wait 12");
 		long score = ScoreHandler.Instance.getScore();
 		string screen = game.Do("wait 3\nshow");
@@ -271,7 +263,7 @@ public class JobTests
 		Game game = new Game(Game.Veteran);
 		// Time in the menu before the round does not count as time played.
 		game.Do("wait 100\nclick play");
-		until(game, () => SecondChanceMenu.Instance.isOpen, 150);
+		Assert.True(game.Until(() => SecondChanceMenu.Instance.isOpen));
 		game.Do("click skip\nwait 3\nclick menu\nclick trophies\nclick statistics");
 		string screen = game.Screen;
 		Assert.Contains("BestScore: " + PlayerPrefs.GetString("HighScore").addTSDSpace(), screen);
@@ -295,11 +287,8 @@ public class JobTests
 		Assert.Contains("sound theme (muted)", screen);
 
 		game.Do("click back\nclick play");
-		string output = "";
-		for (int i = 0; i < 150 && !SecondChanceMenu.Instance.isOpen; i++)
-			output += game.Do("wait 1");
-		Assert.True(SecondChanceMenu.Instance.isOpen);
-		Assert.DoesNotContain("Handheld.Vibrate", output);
+		Assert.True(game.Until(() => SecondChanceMenu.Instance.isOpen));
+		Assert.DoesNotContain("Handheld.Vibrate", game.Output);
 	}
 
 	[Fact]

@@ -109,12 +109,9 @@ public class RuleTests
 	{
 		Game game = new Game(Game.Veteran);
 		game.Do("click play");
-		for (int i = 0; i < 150 && !SecondChanceMenu.Instance.isOpen; i++)
-			game.Do("wait 1");
+		Assert.True(game.Until(() => SecondChanceMenu.Instance.isOpen));
 		game.Do("wait 3\nclick continue for 20 coins");
-		for (int i = 0; i < 300 && !GameManager.Instance.gameOver; i++)
-			game.Do("wait 1");
-		Assert.True(GameManager.Instance.gameOver);
+		Assert.True(game.Until(() => GameManager.Instance.gameOver, 300));
 		Assert.False(SecondChanceMenu.Instance.isOpen);
 
 		game.Do("wait 3\nclick play again\nwait 1");
@@ -127,8 +124,7 @@ public class RuleTests
 		Game game = new Game(Game.Veteran);
 		PlayGamesPlatform.Instance.SignInForTest();
 		game.Do("click play");
-		for (int i = 0; i < 150 && !SecondChanceMenu.Instance.isOpen; i++)
-			game.Do("wait 1");
+		Assert.True(game.Until(() => SecondChanceMenu.Instance.isOpen));
 		game.Do("click skip\nwait 3");
 		Assert.Contains("achievements unlocked / <color=#FFBE3C>Reward:", game.Screen);
 		Assert.True(StoreInventory.GetItemBalance("hexatized_currency") >= 100 + 2 * 20);
@@ -142,8 +138,7 @@ public class RuleTests
 		for (int i = 0; i < 3; i++)
 			ScoreHandler.Instance.addToScoreSingle(ScoreHandler.SCORETYPE.CLEAR, BubbleColor.auto);
 		MixedMode mode = (MixedMode)GameManager.Instance.currentMode;
-		for (int i = 0; i < 60 && !mode.blocks.Any(b => b != null && !b.isPositioning && b.hasCollided); i++)
-			game.Do("wait 1");
+		Assert.True(game.Until(() => mode.blocks.Any(b => b != null && !b.isPositioning && b.hasCollided), 60));
 		Block block = mode.blocks.First(b => b != null);
 		Assert.Equal(LayerMask.NameToLayer("Collector"), block.gameObject.layer);
 		Assert.False(block.GetComponent<CircleCollider2D>().isTrigger);
@@ -156,8 +151,7 @@ public class RuleTests
 		Game game = new Game(Game.Veteran);
 		PlayerPrefs.SetString("HighScore", "1000000");
 		game.Do("click play");
-		for (int i = 0; i < 150 && !SecondChanceMenu.Instance.isOpen; i++)
-			game.Do("wait 1");
+		Assert.True(game.Until(() => SecondChanceMenu.Instance.isOpen));
 		string screen = game.Do("click skip\nwait 4\nshow");
 		Assert.Contains("GameOverBestScore: 最高分  1 000 000", screen);
 		Assert.Contains("button get free booster", screen);
