@@ -89,13 +89,15 @@ public sealed class Game
 		BubblesHandler.Instance.transform.eulerAngles = Vector3.zero;
 	}
 
-	/// <summary>Sends one bubble in from the rim at the angle and lets it dock.</summary>
-	public void Spawn(BubbleColor color, float degrees)
+	/// <summary>Sends one bubble in from the rim at the angle and runs the seconds it takes to dock.</summary>
+	public AbstractBubble Spawn(BubbleColor color, float degrees, float seconds = 5)
 	{
 		BubblesHandler.Instance.spawnColor = color;
 		BubblesHandler.Instance.spawnAngle = degrees * Mathf.Deg2Rad;
 		BubblesHandler.Instance.spawn();
-		Do("wait 5");
+		AbstractBubble bubble = BubblesHandler.Instance.bubbles[BubblesHandler.Instance.bubbles.Count - 1];
+		Do(FormattableString.Invariant($"wait {seconds}"));
+		return bubble;
 	}
 
 	/// <summary>Runs the game a second at a time until the condition holds, at most the given seconds.</summary>

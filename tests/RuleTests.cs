@@ -39,10 +39,7 @@ public class RuleTests
 		game.Spawn(BubbleColor.blue, 120);
 		game.Spawn(BubbleColor.blue, 120);
 		game.Spawn(BubbleColor.white, 180);
-		BubblesHandler.Instance.spawnColor = BubbleColor.blue;
-		BubblesHandler.Instance.spawnAngle = 60 * Mathf.Deg2Rad;
-		BubblesHandler.Instance.spawn();
-		game.Do("wait 4");
+		game.Spawn(BubbleColor.blue, 60, 4);
 		Assert.Equal(125, ScoreHandler.Instance.getScore());
 		Assert.Contains(BubblesHandler.Instance.bubbles, b => b is Bomb && b != null);
 
@@ -61,11 +58,7 @@ public class RuleTests
 		game.Spawn(BubbleColor.blue, 0);
 		game.Spawn(BubbleColor.blue, 60);
 		game.Spawn(BubbleColor.white, 180);
-		BubblesHandler.Instance.spawnAngle = 120 * Mathf.Deg2Rad;
-		BubblesHandler.Instance.spawnColor = BubbleColor.joker;
-		BubblesHandler.Instance.spawn();
-		Joker joker = BubblesHandler.Instance.bubbles.OfType<Joker>().Single();
-		game.Do("wait 5.5");
+		AbstractBubble joker = game.Spawn(BubbleColor.joker, 120, 5.5f);
 		Assert.Equal(BubbleColor.blue, joker.color);
 		Assert.Equal(75, ScoreHandler.Instance.getScore());
 		Assert.Equal(1, docked());
