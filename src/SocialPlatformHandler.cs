@@ -1,4 +1,5 @@
 using UnityEngine;
+using UnityEngine.UI;
 
 /// <summary>
 /// The last instance to run Awake becomes the shared Instance.
@@ -19,10 +20,27 @@ public class SocialPlatformHandler : MonoBehaviour
 		
 	public void login ()
 	{
+		Social.localUser.Authenticate((bool success) => {
+			Debug.Log("Login " + (success ? "succeeded" : "failed"));
+		});
 	}
 		
 	public void showLoginPopUp ()
 	{
+		PopUp popUp = new PopUp();
+		popUp.description = "Log in to unlock achievements,\nclimb the leaderboard and play quests!";
+
+		popUp.lineCount = 2;
+
+		Button.ButtonClickedEvent onClick = new Button.ButtonClickedEvent();
+		onClick.AddListener(() =>
+		{
+			login();
+		});
+
+		popUp.addButton("login", onClick);
+
+		PopUpHandler.Instance.showPopUp(popUp);
 	}
 		
 	public bool isLoggedIn ()

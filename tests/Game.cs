@@ -12,6 +12,8 @@ using UnityEngine;
 public sealed class Game
 {
 	public readonly string PrefsFile = Path.GetTempFileName();
+	/// <summary>The screen half a second after the first launch, before the sign-in pop-up is answered.</summary>
+	public readonly string Opening;
 	readonly StringWriter output = new StringWriter();
 	readonly bool withTests;
 	Commands commands;
@@ -27,6 +29,10 @@ public sealed class Game
 			PlayerPrefs.SetInt(key, value);
 		PlayerPrefs.Save();
 		Launch();
+		// A signed-out player is asked to log in at the first launch, and taps login (refused).
+		Opening = Do("wait 0.5\nshow");
+		if (PopUpHandler.Instance.isPopUpOpened())
+			Do("click login\nwait 0.5");
 	}
 
 	public Game(params (string key, int value)[] prefs) : this(false, prefs) { }

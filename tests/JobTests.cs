@@ -1,5 +1,4 @@
 using System.Linq;
-using GooglePlayGames;
 using Soomla.Store;
 using UnityEngine;
 using Xunit;
@@ -177,7 +176,8 @@ public class JobTests
 		Assert.Equal(3000, ScoreHandler.Instance.getScore());
 		Assert.Contains("ClearAllCountdownText: 28", game.Screen);
 
-		game.Do("wait 5\nclick joker burst\nwait 0.1");
+		Assert.True(game.Until(() => ItemsHandler.Instance.itemsGroup.interactable));
+		game.Do("click joker burst\nwait 0.1");
 		Assert.Equal(4, StoreInventory.GetItemBalance("joker_spawn"));
 		Assert.Equal(6, BubblesHandler.Instance.bubbles.Count(b => b is Joker && !b.hasCollided));
 		Assert.Contains("JokerBurstCountdownText: 10", game.Screen);
@@ -262,7 +262,7 @@ public class JobTests
 	{
 		Game game = new Game(Game.Veteran);
 		// Time in the menu before the round does not count as time played.
-		game.Do("wait 100\nclick play");
+		game.Do("wait 99\nclick play");
 		Assert.True(game.Until(() => SecondChanceMenu.Instance.isOpen));
 		game.Do("click skip\nwait 3\nclick menu\nclick trophies\nclick statistics");
 		string screen = game.Screen;
@@ -294,11 +294,23 @@ public class JobTests
 	[Fact]
 	public void TheTrophyScreenAsksForSignInWhenSignedOut()
 	{
+		// Every third app start, the first included, asks a signed-out player to log in.
 		Game game = new Game();
-		string output = game.Do("click trophies\nclick achievements\nclick leaderboard\nclick quests\nshow");
-		Assert.DoesNotContain("Social.Show", output);
-		Assert.Contains("button achievements", output);
-		Assert.False(PlayGamesPlatform.Instance.IsAuthenticated());
+		Assert.Contains("PopUpText: Log in", game.Opening);
+		Assert.Contains("button login", game.Opening);
+		game.Relaunch();
+		Assert.DoesNotContain("PopUpText", game.Do("wait 0.5\nshow"));
+
+		game.Do("click trophies");
+		foreach (string screen in new[] { "achievements", "leaderboard", "quests" })
+		{
+			Assert.Contains("button login", game.Do("click " + screen + "\nwait 0.5\nshow"));
+			Assert.Contains("the sign-in refused", game.Do("click login\nwait 1"));
+			Assert.False(PopUpHandler.Instance.isPopUpOpened());
+		}
+		Assert.DoesNotContain("Social.Show", game.Output);
+		Assert.Contains("button achievements", game.Screen);
+		Assert.False(Social.localUser.authenticated);
 	}
 
 	[Fact]

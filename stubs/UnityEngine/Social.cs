@@ -1,5 +1,5 @@
-// Engine stand-in (UnityEngine): the platform's sign-in service. It is never signed in: reports
-// answer false and the platform's screens only log.
+// Engine stand-in (UnityEngine): the platform's sign-in service. It is never signed in: a sign-in
+// is refused, reports answer false and the platform's screens only log.
 using System;
 using UnityEngine.SocialPlatforms;
 
@@ -10,6 +10,12 @@ namespace UnityEngine
 		sealed class LocalUser : ILocalUser
 		{
 			public bool authenticated => false;
+
+			public void Authenticate(Action<bool> callback)
+			{
+				Debug.Log("Social.localUser.Authenticate: the sign-in refused");
+				callback?.Invoke(false);
+			}
 		}
 
 		public static ILocalUser localUser { get; } = new LocalUser();
@@ -26,6 +32,7 @@ namespace UnityEngine.SocialPlatforms
 	public interface ILocalUser
 	{
 		bool authenticated { get; }
+		void Authenticate(Action<bool> callback);
 	}
 }
 
