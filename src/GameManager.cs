@@ -61,6 +61,7 @@ public class GameManager : MonoBehaviour {
         initDifficultyLimits();
         bubbleOutOfRangeCount = 0;
         currentMaxBubbleDistance = 0f;
+        AudioHandler.Instance.stop(AudioHandler.SOUNDTYPE.DANGER);
         gameRunning = true;
         gameOver = false;
         ScoreHandler.Instance.resetScore();

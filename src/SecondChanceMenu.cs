@@ -195,7 +195,7 @@ public class SecondChanceMenu : MonoBehaviour
 		UIHandler.Instance.resumeGame();
 		UIHandler.Instance.setVisibleHUD(true);
 
-		GameManager.Instance.outterCircleAnimator.stop(OutterCircleAnimator.AnimEventType.Danger); 
+		GameManager.Instance.checkBubbleDistance();
 	}
 
 	public void endGame ()

@@ -101,6 +101,9 @@ public class JobTests
 	public void OutOfRangeOffersASecondChanceForTwentyCoins()
 	{
 		Game game = new Game(Game.Veteran);
+		// A round whose cluster reached farther before the second chance than where it next docks
+		// past 1.7.
+		UnityEngine.Random.InitState(15);
 		game.Do("click play");
 		Assert.True(game.Until(() => SecondChanceMenu.Instance.isOpen));
 		string screen = game.Do("wait 3\nshow");
@@ -113,6 +116,11 @@ public class JobTests
 		Assert.True(GameManager.Instance.gameRunning);
 		Assert.False(GameManager.Instance.gameOver);
 		Assert.DoesNotContain(BubblesHandler.Instance.bubbles, b => b != null && b.hasCollided && b.transform.position.magnitude > GameScene.MaxRadius);
+
+		// The first bubble to dock past 1.7 again sets off the warning.
+		for (int i = 0; i < 3600 && !BubblesHandler.Instance.bubbles.Any(b => b != null && b.hasCollided && !b.inDestruction && b.transform.position.magnitude > 1.7f); i++)
+			Engine.Frame();
+		Assert.Contains("sound danger", game.Do("wait 0.1\nshow"));
 	}
 
 	[Fact]
@@ -220,11 +228,15 @@ public class JobTests
 		game.Do("pause\nresume\nwait 0.5");
 		Assert.True(InGameMenu.Instance.isOpen);
 
+		// A restart in danger: the new round starts without the alarm.
+		game.Do("click resume");
+		Assert.True(game.Until(() => game.Screen.Contains("sound danger")));
 		BubblesHandler cluster = BubblesHandler.Instance;
-		game.Do("click restart\nwait 0.5");
+		game.Do("click pause\nwait 0.5\nclick restart\nwait 3");
 		Assert.True(cluster == null);
 		Assert.False(InGameMenu.Instance.isOpen);
 		Assert.Equal(1f, Time.timeScale);
+		Assert.DoesNotContain("sound danger", game.Screen);
 
 		game.Do("click pause\nwait 0.5\nclick menu\nwait 0.5");
 		Assert.True(BubblesHandler.Instance == null);
