@@ -17,6 +17,7 @@ public static class GameScene
 	public const float MaxRadius = 2.2f;
 
 	static readonly Dictionary<string, Sprite> sprites = new Dictionary<string, Sprite>();
+	static GameObject testHarness;
 
 	/// <summary>A fresh launch: the stand-ins start clean, the prefs come from the file (none: in memory), then the first frame.</summary>
 	public static void Launch(string prefsFile, bool withTests = false)
@@ -30,6 +31,8 @@ public static class GameScene
 		Engine.LoadScene(() => build(withTests));
 		// The first frame runs every Start and is on screen before any input.
 		Engine.Frame();
+		if (withTests)
+			startTestRound();
 	}
 
 	// ---- building blocks
@@ -477,8 +480,27 @@ public static class GameScene
 		BubblesHandler live = UnityEngine.Object.Instantiate(prefab);
 		gameManager.currentMode = mixedMode;
 		gameManager.outterCircleAnimator = live.GetComponentInChildren<OutterCircleAnimator>();
-		GameObject harness = world("TestHandler", null);
-		List<AbstractTest> tests = new List<AbstractTest> { harness.AddComponent<Test1>(), harness.AddComponent<Test2>(), harness.AddComponent<Test3>() };
-		harness.AddComponent<TestHandler>().tests = tests;
+		// Switched on once a round is in play (startTestRound).
+		testHarness = world("TestHandler", null, false);
+		List<AbstractTest> tests = new List<AbstractTest> { testHarness.AddComponent<Test1>(), testHarness.AddComponent<Test2>(), testHarness.AddComponent<Test3>() };
+		testHarness.AddComponent<TestHandler>().tests = tests;
+	}
+
+	/// <summary>
+	/// After the menu's start, the harness scene gets a round in play as GameManager.runGame leaves
+	/// it: the mode's round, the difficulty limits' start values and the in-game UI with the HUD.
+	/// The mode's spawning routines are not started; the tests spawn their own bubbles.
+	/// </summary>
+	static void startTestRound()
+	{
+		GameManager gameManager = GameManager.Instance;
+		gameManager.currentMode.round = new RoundStats();
+		gameManager.currentMode.round.init();
+		gameManager.currentSpawnDelayMin = gameManager.spawnDelayMin;
+		gameManager.currentSpeedMax = gameManager.speedMax;
+		gameManager.currentJokerPossibilityMin = gameManager.jokerPossibilityMin;
+		UIHandler.Instance.open(UIHandler.UIPanel.InGameUI);
+		UIHandler.Instance.setVisibleHUD(true);
+		testHarness.SetActive(true);
 	}
 }

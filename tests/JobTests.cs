@@ -362,7 +362,14 @@ public class JobTests
 	public void TheTestHarnessRunsItsThreeTestsAndLogsTheResults()
 	{
 		Game game = new Game(true);
-		string output = game.Do("wait 45");
-		Assert.Equal(3, output.Split('\n').Count(l => l == "OK" || l.StartsWith("Failed: ")));
+		// The harness plays a round: a new player's first danger opens the item tutorial, which
+		// pauses play, the tests included, until it is answered.
+		Assert.True(game.Until(() => TutorialHandler.Instance.isOpen, 45));
+		Assert.Equal(0f, Time.timeScale);
+		game.Do("click ok\nwait 45");
+		Assert.Equal(3, game.Output.Split('\n').Count(l => l == "OK" || l.StartsWith("Failed: ")));
+		Assert.DoesNotContain("Exception", game.Output);
+		Assert.DoesNotContain("Error", game.Output);
+		Assert.All(BubblesHandler.Instance.bubbles.Where(b => b != null), b => Assert.True(b.hasCollided));
 	}
 }
