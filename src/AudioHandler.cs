@@ -169,7 +169,7 @@ public class AudioHandler : MonoBehaviour
                 }
                 break;
             case SOUNDTYPE.DANGER:
-                if (loopSource.isPlaying && loopSource.clip == dangerSound)
+                if (loopSource.isPlaying && loopSource.clip == dangerSound && !fadingOut)
                 {
                     return;
                 }
@@ -177,6 +177,7 @@ public class AudioHandler : MonoBehaviour
                 // Cancels a pending danger fade-out before the alarm starts again on the shared
                 // loop source.
                 StopAllCoroutines();
+                fadingOut = false;
                 loopSource.clip = dangerSound;
                 // Starts silent and ramps to full volume over 0.1 seconds to avoid a click.
                 loopSource.volume = 0f;
@@ -347,8 +348,8 @@ public class AudioHandler : MonoBehaviour
                 else
                 {
                     // Random.Range with int arguments excludes the upper bound. If popSounds holds
-                    // only the two recent clips, this list is empty and indexing it throws.
-                    targetClip = availableClips[Random.Range(0, availableClips.Count)];
+                    // only the two recent clips, the older of them is played.
+                    targetClip = availableClips.Count > 0 ? availableClips[Random.Range(0, availableClips.Count)] : preLastPopSound;
                     preLastPopSound = lastPopSound;
                     lastPopSound = targetClip;
                 }

@@ -33,6 +33,8 @@ public class JobTests
 	public void ARoundTurnsDocksPopsAndScores()
 	{
 		Game game = new Game(Game.Veteran);
+		// A scene with only the two pop clips that the sound handler needs at least.
+		AudioHandler.Instance.popSounds.RemoveAt(2);
 		game.Do("click play\nwait 1");
 		Assert.IsType<MixedMode>(GameManager.Instance.currentMode);
 		Assert.False(BubblesHandler.Instance.touchEnabled);
@@ -51,6 +53,7 @@ public class JobTests
 		Assert.True(cluster.speed > speed);
 		game.Do("click pause\nwait 1");
 		Assert.Contains("Score: " + ScoreHandler.Instance.getScore().ToString().addTSDSpace(), game.Do("click resume\nshow"));
+		Assert.DoesNotContain("Exception", game.Output);
 	}
 
 	[Fact]
@@ -95,6 +98,15 @@ public class JobTests
 		game.Do("click ok\nwait 0.1");
 		Assert.Equal(1f, Time.timeScale);
 		Assert.False(TutorialHandler.Instance.isOpen);
+
+		// Out of danger and back in within the alarm's 1.5 s fade-out (paused, so nothing docks):
+		// the alarm plays on.
+		game.Do("click pause");
+		OutterCircleAnimator rim = GameManager.Instance.outterCircleAnimator;
+		rim.checkBubbleDistance(1f);
+		game.Do("wait 0.5");
+		rim.checkBubbleDistance(2f);
+		Assert.Contains("sound danger", game.Do("wait 2\nshow"));
 	}
 
 	[Fact]
