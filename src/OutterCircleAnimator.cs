@@ -47,7 +47,7 @@ public class OutterCircleAnimator : MonoBehaviour
     {
         // Repeated calls for the running animation are ignored, so danger sound, logging and item
         // blinking fire once per entry.
-        if (currentlyPlaying == eventType)
+        if (currentlyPlaying == eventType || (eventType == AnimEventType.Danger && inDanger))
             return;
         switch (eventType)
         {
@@ -80,12 +80,14 @@ public class OutterCircleAnimator : MonoBehaviour
         switch (eventType)
         {
             case AnimEventType.Danger:
+                // The danger sound plays under a special event too, so it stops with danger.
+                if (inDanger)
+                    AudioHandler.Instance.stop(AudioHandler.SOUNDTYPE.DANGER);
                 inDanger = false;
                 ItemsHandler.Instance.stopBlinking();
                 //if its the current animation, stop it
                 if (currentlyPlaying == AnimEventType.Danger)
                 {
-                    AudioHandler.Instance.stop(AudioHandler.SOUNDTYPE.DANGER);
                     resetColors();
                     StopAllCoroutines();
                     currentlyPlaying = AnimEventType.None;
