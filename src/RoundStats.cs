@@ -286,7 +286,6 @@ public class RoundStats
 		AchievementHandler.Instance.reportProgressAfterRound ("ACHIEVEMENT_DESTROY_5_TIMES_50_BUBBLES_WITH_4_ID", this.violetDestructionCount / 5);
 		EventHandler.incrementEvent ("EVENT_DESTROYED_BUBBLES_ID", this.destructionCount);
 
-		EventHandler.incrementEvent ("EVENT_DESTROYED_BUBBLES_ID", this.destructionCount);
 		EventHandler.incrementEvent ("EVENT_DESTROYED_BLOCK_BUBBLES_ID", this.blockDestructionCount);
 	}
 	
@@ -294,7 +293,7 @@ public class RoundStats
 	{
 		PlayerPrefs.SetInt ("ClearCounter", PlayerPrefs.GetInt ("ClearCounter", 0) + this.clearCount);
 		
-		EventHandler.incrementEvent ("EVENT_CLEAR_USED_ID", 0);
+		EventHandler.incrementEvent ("EVENT_CLEAR_USED_ID", this.clearCount);
 	}
 	
 	private void checkItemCount ()

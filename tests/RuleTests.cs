@@ -121,6 +121,8 @@ public class RuleTests
 		game.Do("click skip\nwait 3");
 		Assert.Contains("achievements unlocked / <color=#FFBE3C>Reward:", game.Screen);
 		Assert.True(StoreInventory.GetItemBalance("hexatized_currency") >= 100 + 2 * 20);
+		// The round's destroyed bubbles are counted once on the platform.
+		Assert.Single(game.Output.Split('\n'), l => l.StartsWith("Events.IncrementEvent EVENT_DESTROYED_BUBBLES_ID "));
 	}
 
 	[Fact]

@@ -23,12 +23,14 @@ namespace GooglePlayGames.BasicApi
 	}
 
 	/// <summary>
-	/// The events service: the platform keeps the counts, so nothing is kept here.
+	/// The events service: the platform keeps the counts, so nothing is kept here; each increment
+	/// is logged as the platform would receive it.
 	/// </summary>
 	public class EventsClient
 	{
 		public void IncrementEvent(string eventId, uint stepsToIncrement)
 		{
+			UnityEngine.Debug.Log("Events.IncrementEvent " + eventId + " " + stepsToIncrement);
 		}
 	}
 }
