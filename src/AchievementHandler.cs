@@ -264,7 +264,7 @@ class AchievementHandler : MonoBehaviour
         if (id == ACH_DESTROY_VIOLET_5_TSD || id == ACH_DESTROY_ORANGE_5_TSD || id == ACH_DESTROY_WHITE_5_TSD || id == ACH_DESTROY_BLUE_5_TSD)
             return 5 * 1000;
         if (id == ACH_DESTROY_VIOLET_50_TSD || id == ACH_DESTROY_ORANGE_50_TSD || id == ACH_DESTROY_WHITE_50_TSD || id == ACH_DESTROY_BLUE_50_TSD)
-            return 10 * 1000;
+            return 50 * 1000;
 
         switch (id)
         {
@@ -273,7 +273,7 @@ class AchievementHandler : MonoBehaviour
             case ACH_DESTROY_10TSD:
                 return 10 * 1000;
             case ACH_DESTROY_100TSD:
-                return 10 * 1000;
+                return 100 * 1000;
             default:
                 return 1;
         }
