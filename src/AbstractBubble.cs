@@ -402,9 +402,9 @@ public class AbstractBubble : MonoBehaviour
 			targetColor.a = 0;
 		
 			while (Time.time - startTime < animDuration) {
-				// Because of the -2 the fade starts halfway through the 0.3 s and is done at the
+				// Because of the -1 the fade starts halfway through the 0.3 s and is done at the
 				// end (Lerp clamps t).
-				pointsMesh.color = Color.Lerp (oldColor, targetColor, ((Time.time - startTime) * 4 - 2) / animDuration);
+				pointsMesh.color = Color.Lerp (oldColor, targetColor, (Time.time - startTime) / animDuration * 2 - 1);
 				
 				pointsMesh.transform.eulerAngles = new Vector3 (transform.eulerAngles.x, transform.eulerAngles.y, 0);
 				pointsMesh.transform.localPosition = transform.InverseTransformPoint (pointsMeshLPOffset + transform.position);

@@ -30,10 +30,10 @@ public class ColorSwitchingBlock : Block {
         rgb.a = this.render.color.a;
         switch (currentColor)
         {
-            case BubbleColor.blue: rgb = Color.blue; break;
+            case BubbleColor.blue: rgb.r = 0; rgb.g = 0; break;
             case BubbleColor.orange: rgb.b = 0; break;
             case BubbleColor.violet: rgb.g = 0; break;
-            case BubbleColor.white: rgb = Color.green; break;
+            case BubbleColor.white: rgb.r = 0; rgb.b = 0; break;
             default: break;
         }
         this.render.color = rgb;   

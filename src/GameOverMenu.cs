@@ -115,6 +115,7 @@ public class GameOverMenu : AbstractMenu
   {
    while (Time.unscaledTime - startTime < fadeDuration)
    {
+    gameOverGroup.alpha = (Time.unscaledTime - startTime) / fadeDuration;
     yield return null;
    }
   }

@@ -43,6 +43,11 @@ public class ItemsHandler : MonoBehaviour
         StoreEvents.OnGoodBalanceChanged += onGoodBalanceChanged;
     }
 
+    void OnDestroy()
+    {
+        StoreEvents.OnGoodBalanceChanged -= onGoodBalanceChanged;
+    }
+
     void Start()
     {
         resetTimeouts();

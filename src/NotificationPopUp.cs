@@ -76,7 +76,8 @@ public class NotificationPopUp : MonoBehaviour
         }
 
         panel.alpha = 0f;
-        // Cleared only when the fade-out finishes; a toast stopped mid-way leaves visible true.
+        // Cleared when the fade-out finishes or on hide; a toast stopped mid-way by showText leaves
+        // visible true.
         visible = false;
     }
 
@@ -85,5 +86,6 @@ public class NotificationPopUp : MonoBehaviour
         StopAllCoroutines();
         panel.alpha = 0f;
         text.text = string.Empty;
+        visible = false;
     }
 }

@@ -132,12 +132,12 @@ public class SecondChanceMenu : MonoBehaviour
 		// Stops the open sequence so the countdown cannot still call endGame after closing.
 		StopAllCoroutines();
 
-		isOpen = false;
-
 		if(immediate || !isOpen)
 			panel.SetActive(false);
 		else
 			StartCoroutine("closeRoutine");
+
+		isOpen = false;
 	}
 
 	IEnumerator closeRoutine ()

@@ -309,11 +309,9 @@ public class Shop : MonoBehaviour {
 
 		IAPHexPanel hexPanel = itemPanel.GetComponent<IAPHexPanel>();
 		hexPanel.item = item;
-		hexPanel.setValues();
 		itemPanel.transform.SetParent(hexContentPanel);
 
-        // The button sprite is chosen after setValues has already run, so it shows on the next
-        // refresh.
+        // The button sprite is chosen before setValues runs, so the panel shows it at once.
         if (item.buttonSprite == null)
         {
             if (item.getStoreAssetsID() == "currency_3")
@@ -329,6 +327,7 @@ public class Shop : MonoBehaviour {
                 item.buttonSprite = hexCoinButtonSprite;
             }
         }
+		hexPanel.setValues();
 		iAPItemPanels.Add(hexPanel);
 
 		itemPanel.transform.localScale = Vector3.one;
@@ -573,14 +572,14 @@ public class Shop : MonoBehaviour {
 	{
 		foreach(Soomla.Store.MarketItem item in items)
 		{
-			string priceAndCurrency = item.MarketPriceAndCurrency;
+			string priceAndCurrency = item.MarketPriceAndCurrency ?? string.Empty;
 
 			// Char 160 is the non-breaking space; both characters are turned into plain spaces
 			// before the price is shown and stored.
 			priceAndCurrency = priceAndCurrency.Replace(((char)130).ToString(), " ");
 			priceAndCurrency = priceAndCurrency.Replace(((char)160).ToString(), " ");
 
-			// This check runs after Replace, so a null price would already have thrown above it.
+			// A missing price was made empty above, so it is shown as a space.
 			if (priceAndCurrency == null || priceAndCurrency.Length == 0)
 			{ 
 				priceAndCurrency = " ";

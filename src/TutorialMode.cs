@@ -180,9 +180,9 @@ public class TutorialMode : GameMode
         // passed.
         while(!didMoveCircle || Time.time - startTime < duration)
         {
-            // eulerAngles.z is always in 0..360, so a small turn to the negative side reads near
-            // 360 and also counts.
-            if(Mathf.Abs(bubblesHandler.transform.eulerAngles.z) > 20)
+            // eulerAngles.z is always in 0..360, so it is taken into -180..180 first: a small turn to
+            // the negative side reads near 360 and must not count.
+            if(Mathf.Abs(Mathf.Repeat(bubblesHandler.transform.eulerAngles.z + 180, 360) - 180) > 20)
             {
                 didMoveCircle = true;
             }
