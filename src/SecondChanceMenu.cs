@@ -143,6 +143,7 @@ public class SecondChanceMenu : MonoBehaviour
 	IEnumerator closeRoutine ()
 	{
 		int frameCount = 10;
+		canvasGroup.interactable = false;
 
 		for (int i = 0; i < frameCount; i++) 
 		{

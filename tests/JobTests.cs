@@ -136,6 +136,18 @@ public class JobTests
 	}
 
 	[Fact]
+	public void ASecondChanceFadingOutTakesNoMorePresses()
+	{
+		Game game = new Game(Game.Veteran);
+		game.Do("click play");
+		Assert.True(game.Until(() => SecondChanceMenu.Instance.isOpen));
+		string output = game.Do("wait 1\nclick skip\nclick skip\nclick continue for 20 coins\nwait 4");
+		Assert.Single(output.Split('\n'), l => l == "finalize");
+		Assert.True(GameManager.Instance.gameOver);
+		Assert.Equal(100, StoreInventory.GetItemBalance("hexatized_currency"));
+	}
+
+	[Fact]
 	public void GameOverShowsTheScoreSavesTheRoundAndPlaysAgain()
 	{
 		Game game = new Game(Game.Veteran);
