@@ -10,7 +10,7 @@ public static class StringHelper
     {
         // Inserting from right to left keeps the earlier indices valid. A string of three
         // characters or fewer is returned unchanged.
-        for(int i = number.Length - Constants.three; i > 0; i -= Constants.three)
+        for(int i = number.Length - 3; i > 0; i -= 3)
         {
             number = number.Insert(i, " ");
         }

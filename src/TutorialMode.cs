@@ -115,7 +115,7 @@ public class TutorialMode : GameMode
 
                 // The flag is saved now, so a player who quits during the closing delay does not
                 // see the tutorial again.
-                PlayerPrefs.SetInt("didShowBeginnersTut", Constants.one);
+                PlayerPrefs.SetInt("didShowBeginnersTut", 1);
                 break;
         }
 
@@ -130,7 +130,7 @@ public class TutorialMode : GameMode
     private void closeTutorial()
     {
         TutorialHandler.Instance.close();
-        PlayerPrefs.SetInt("didShowBeginnersTut", Constants.one);
+        PlayerPrefs.SetInt("didShowBeginnersTut", 1);
         UIHandler.Instance.restart();
     }
 
