@@ -262,10 +262,10 @@ public class AbstractBubble : MonoBehaviour
 		targetPos.x += Mathf.Cos (angle * Mathf.PI / 180) * radius * 2;
 		targetPos.y += Mathf.Sin (angle * Mathf.PI / 180) * radius * 2;
 		
-		Collider2D temp = checkOverlapOnTargetPosition ();
+		Collider2D overlap = checkOverlapOnTargetPosition ();
 		
 		// check for overlap
-		if ((temp != null) && (temp != coll)) {
+		if ((overlap != null) && (overlap != coll)) {
 			
 			// if there is an overlap try 5 more times
 			if (incrementCount < 5) {
@@ -275,8 +275,8 @@ public class AbstractBubble : MonoBehaviour
 			} else {
 				// if it does not work just pos it further outside
 				Vector3 newPos = ((coll.transform.position - myTransform.position) * 1.1f) + myTransform.position;
-                float alpha2 = Mathf.Atan2(newPos.y, newPos.x);
-                newPos = new Vector3(Mathf.Cos(alpha2) * radius * 2, Mathf.Sin(alpha2) * radius * 2) + newPos;
+                float outwardAngle = Mathf.Atan2(newPos.y, newPos.x);
+                newPos = new Vector3(Mathf.Cos(outwardAngle) * radius * 2, Mathf.Sin(outwardAngle) * radius * 2) + newPos;
 
 				myTransform.position = newPos;
 				theoreticalPos = newPos;
@@ -291,12 +291,12 @@ public class AbstractBubble : MonoBehaviour
 		// The slot is stored in the handler's local space so it turns along with the cluster.
 		targetPos = BubblesHandler.Instance.transform.InverseTransformPoint (targetPos);
 		
-		Vector3 temp2 = myTransform.position;
+		Vector3 oldPosition = myTransform.position;
 		
 		myTransform.localPosition = targetPos;
 		// The root moves into the slot at once, but the sprite keeps its world position and eases
 		// in during Update.
-		spriteTransform.position = temp2;
+		spriteTransform.position = oldPosition;
 		
 		gameObject.layer = LayerMask.NameToLayer ("CollidedBubble");
 	}

@@ -46,8 +46,8 @@ public class BubblesHandler : MonoBehaviour {
 
 
 	Vector2 lastTouchPos = new Vector2();
-	float back = 5f;
-	float front = 50f;
+	float cubicFactor = 5f;
+	float linearFactor = 50f;
 	Vector2 deltaPos = new Vector2();
 	
 	// Update is called once per frame
@@ -126,15 +126,15 @@ public class BubblesHandler : MonoBehaviour {
 		if (rotatingLeft) {
 			// Drag direction is mirrored by screen half so dragging feels like turning a wheel;
 			// the cubic term speeds up fast swipes, for example dy 0.2 gives 0.04 plus 10 degrees.
-			newAngle += -deltaPos.y * deltaPos.y * deltaPos.y * back - deltaPos.y * front;
+			newAngle += -deltaPos.y * deltaPos.y * deltaPos.y * cubicFactor - deltaPos.y * linearFactor;
 		} else {
-			newAngle += deltaPos.y * deltaPos.y * deltaPos.y * back + deltaPos.y * front;
+			newAngle += deltaPos.y * deltaPos.y * deltaPos.y * cubicFactor + deltaPos.y * linearFactor;
 		}
 		
 		if (rotatingTop) {
-			newAngle -= deltaPos.x * deltaPos.x * deltaPos.x * back + deltaPos.x * front;
+			newAngle -= deltaPos.x * deltaPos.x * deltaPos.x * cubicFactor + deltaPos.x * linearFactor;
 		} else {
-			newAngle += deltaPos.x * deltaPos.x * deltaPos.x * back + deltaPos.x * front;
+			newAngle += deltaPos.x * deltaPos.x * deltaPos.x * cubicFactor + deltaPos.x * linearFactor;
 		}
 
 		// The wrapped angle feeds the next frame, so deltas are added frame to frame rather than
@@ -186,13 +186,13 @@ public class BubblesHandler : MonoBehaviour {
 		// The search starts from the handler's center, so only bubbles chained back to the middle
 		// count as connected.
 		List<AbstractBubble> contactingBubbles = getContactingBubbles(transform.position);
-		List<AbstractBubble> connnectedBubbles = new List<AbstractBubble>();
-		connnectedBubbles = getConnectedBubbles(contactingBubbles, connnectedBubbles);
+		List<AbstractBubble> connectedBubbles = new List<AbstractBubble>();
+		connectedBubbles = getConnectedBubbles(contactingBubbles, connectedBubbles);
         int count = 0;
         Vector3 pos = startingBubble != null ? startingBubble.transform.position : Vector3.zero;
         foreach (AbstractBubble b in bubbles) {
             // Placed bubbles that are not in the connected set fall away and score as unconnected.
-            if (!connnectedBubbles.Contains(b) && b != null && !b.inDestruction && b.hasCollided) {
+            if (!connectedBubbles.Contains(b) && b != null && !b.inDestruction && b.hasCollided) {
                     b.StartCoroutine(b.startDestruction((pos - b.transform.position).magnitude / 5f, true, ScoreHandler.SCORETYPE.UNCONNECTED));
                     ScoreHandler.Instance.addToScoreSingle(ScoreHandler.SCORETYPE.UNCONNECTED, b.color);
                     count++;

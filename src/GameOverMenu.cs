@@ -122,13 +122,13 @@ public class GameOverMenu : AbstractMenu
   else
   {
    // Fades over 15 frames, not by time, so the length depends on frame rate.
-   float targetAlpha = 15;
+   float frameCount = 15;
 
    int counter = 0;
 
-   while (counter < targetAlpha)
+   while (counter < frameCount)
    {
-    gameOverGroup.alpha = counter / targetAlpha;
+    gameOverGroup.alpha = counter / frameCount;
 
     yield return null;
 

@@ -47,15 +47,12 @@ public class HexatizedStoreAssets : IStoreAssets {
     );
 
 
-    /// <summary>
-    /// The field name says two hundred, but the pack is named 600 and grants 600.
-    /// </summary>
     public const string SIX_HUND_HEX_PACK_PRODUCT_ID = "currency_2";
 
 	/// <summary>
-	/// VirtualCurrencyPack: TWO_HUND_HEX_PACK, name = "600 Hex", 600 currencies, 4.99.
+	/// VirtualCurrencyPack: SIX_HUND_HEX_PACK, name = "600 Hex", 600 currencies, 4.99.
 	/// </summary>
-	public static VirtualCurrencyPack TWO_HUND_HEX_PACK = new VirtualCurrencyPack (
+	public static VirtualCurrencyPack SIX_HUND_HEX_PACK = new VirtualCurrencyPack (
             "600 Hex",                                   // name
             "Get 600 Hex",                      			  // description
             SIX_HUND_HEX_PACK_PRODUCT_ID,                                    // item id
@@ -179,7 +176,7 @@ public class HexatizedStoreAssets : IStoreAssets {
 	}
 	
 	public VirtualCurrencyPack[] GetCurrencyPacks() {
-		return new VirtualCurrencyPack[]{HUND_HEX_PACK, TWO_HUND_HEX_PACK, TSD_FOUR_HUND_HEX_PACK, THREE_TSD_HEX_PACK, TEN_TSD_HEX_PACK};
+		return new VirtualCurrencyPack[]{HUND_HEX_PACK, SIX_HUND_HEX_PACK, TSD_FOUR_HUND_HEX_PACK, THREE_TSD_HEX_PACK, TEN_TSD_HEX_PACK};
 	}
 	
 	public VirtualCategory[] GetCategories() {

@@ -94,7 +94,7 @@ public class IAPItemPanel : AbstractIAPPanel
     }
 
 
-    void lu()
+    void purchaseItem()
     {
         Shop.Instance.purchase(item);
     }

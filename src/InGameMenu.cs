@@ -43,13 +43,13 @@ public class InGameMenu : AbstractMenu
  {
   inGameMenuGroup.alpha = 0;
 
-  float targetAlpha = 8;
+  float frameCount = 8;
 
   int counter = 0;
 
-  while (counter < targetAlpha)
+  while (counter < frameCount)
   {
-   inGameMenuGroup.alpha = (float)counter / targetAlpha;
+   inGameMenuGroup.alpha = (float)counter / frameCount;
 
    yield return null;
 
@@ -87,13 +87,13 @@ public class InGameMenu : AbstractMenu
 
  IEnumerator closeRoutine()
  {
-  float targetAlpha = 8;
+  float frameCount = 8;
 
-  int counter = (int)targetAlpha - 1;
+  int counter = (int)frameCount - 1;
 
   while (counter >= 0)
   {
-   inGameMenuGroup.alpha = (float)counter / targetAlpha;
+   inGameMenuGroup.alpha = (float)counter / frameCount;
 
    yield return null;
 

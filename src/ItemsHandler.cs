@@ -134,7 +134,7 @@ public class ItemsHandler : MonoBehaviour
         }
     }
 
-    void onGoodBalanceChanged(VirtualGood arg1, int arg2, int arg3)
+    void onGoodBalanceChanged(VirtualGood good, int balance, int amountAdded)
     {
         updateTexts();
     }

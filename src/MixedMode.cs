@@ -292,10 +292,10 @@ public class MixedMode : GameMode {
 				continue;
 			}
 
-			ColorSwitchingBlock ret = b.GetComponent<ColorSwitchingBlock> ();
+			ColorSwitchingBlock colorSwitchingBlock = b.GetComponent<ColorSwitchingBlock> ();
 
-			if (ret != null) {
-				ret.switchColor ();
+			if (colorSwitchingBlock != null) {
+				colorSwitchingBlock.switchColor ();
 			}
 		}
 	}

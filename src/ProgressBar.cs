@@ -14,7 +14,7 @@ public class ProgressBar : MonoBehaviour
     private float xOffset;
     private Vector3 currentScale;
     private Vector3 targetScale;
-    private float newTargetValue;
+    private float displayedValue;
 
     void Awake()
     {
@@ -69,8 +69,8 @@ public class ProgressBar : MonoBehaviour
 
         if (immediate)
         {
-            newTargetValue = value;
-            calcScale(newTargetValue);
+            displayedValue = value;
+            calcScale(displayedValue);
         }
     }
 
@@ -87,17 +87,17 @@ public class ProgressBar : MonoBehaviour
 
         // Grows at 0.2 per second, so an empty-to-full move takes 5 s; shrinks at 0.071 per
         // second, about 14 s.
-        if (value > newTargetValue)
+        if (value > displayedValue)
         {
-            newTargetValue
-                = Mathf.MoveTowards(newTargetValue, value, 0.2f * Time.deltaTime);
+            displayedValue
+                = Mathf.MoveTowards(displayedValue, value, 0.2f * Time.deltaTime);
         }
         else
         {
-            newTargetValue
-                = Mathf.MoveTowards(newTargetValue, value, 0.071f * Time.deltaTime);
+            displayedValue
+                = Mathf.MoveTowards(displayedValue, value, 0.071f * Time.deltaTime);
         }
 
-        calcScale(newTargetValue);
+        calcScale(displayedValue);
     }
 }

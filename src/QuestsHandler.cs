@@ -47,9 +47,9 @@ public class QuestsHandler : MonoBehaviour
 
     void ClaimMilestone(IQuestMilestone toClaim)
     {
-        PlayGamesPlatform.Instance.Quests.ClaimMilestone(toClaim, (status2, quest, milestone) =>
+        PlayGamesPlatform.Instance.Quests.ClaimMilestone(toClaim, (status, quest, milestone) =>
         {
-            if (status2 == QuestClaimMilestoneStatus.Success)
+            if (status == QuestClaimMilestoneStatus.Success)
             {
                 // The milestone reward data is read as UTF-8 text in the form
                 // "type,amount;type,amount".

@@ -228,14 +228,14 @@ public class ScoreHandler : MonoBehaviour
     IEnumerator scoreAnimRoutine()
     {
         coroutineRunning = true;
-        long currentEnqueue;
+        long currentBatch;
 
         while (frameScoreQueue.Count > 0)
         {
-            currentEnqueue = frameScoreQueue.Dequeue();
+            currentBatch = frameScoreQueue.Dequeue();
             // The whole batch is shown first, then it shifts from the + label into the total over
             // visibleDuration.
-            addToScoreText.text = "+ " + StringHelper.addTSDSpace(currentEnqueue.ToString());
+            addToScoreText.text = "+ " + StringHelper.addTSDSpace(currentBatch.ToString());
             yield return new WaitForSeconds(inVisibleDuration);
 
             startTime = Time.time;
@@ -244,13 +244,13 @@ public class ScoreHandler : MonoBehaviour
             {
                 // Both running numbers are rounded down to tens so the last digit does not
                 // flicker.
-                scoreText.text = StringHelper.addTSDSpace((10 * ((int)(currentScoreInText + (int)(currentEnqueue * ((Time.time - startTime) / visibleDuration))) / 10)).ToString());
-                addToScoreText.text = "+ " + StringHelper.addTSDSpace((10 * ((currentEnqueue - (int)(currentEnqueue * ((Time.time - startTime) / visibleDuration))) / 10)).ToString());
+                scoreText.text = StringHelper.addTSDSpace((10 * ((int)(currentScoreInText + (int)(currentBatch * ((Time.time - startTime) / visibleDuration))) / 10)).ToString());
+                addToScoreText.text = "+ " + StringHelper.addTSDSpace((10 * ((currentBatch - (int)(currentBatch * ((Time.time - startTime) / visibleDuration))) / 10)).ToString());
                 yield return null;
             }
 
             // Sets the exact total at the end, since the rounded in-between values can fall short.
-            currentScoreInText += currentEnqueue;
+            currentScoreInText += currentBatch;
             scoreText.text = StringHelper.addTSDSpace(currentScoreInText.ToString());
             addToScoreText.text = string.Empty;
             yield return new WaitForSeconds(inVisibleDuration);

@@ -348,14 +348,14 @@ public class Shop : MonoBehaviour {
 		{
 			return;
 		}
-		IAPItemPanel hexPanel = itemPanel.GetComponent<IAPItemPanel>();
-		hexPanel.item = item;
+		IAPItemPanel panel = itemPanel.GetComponent<IAPItemPanel>();
+		panel.item = item;
         if (item.buttonSprite == null)
         {
             item.buttonSprite = itemButtonSprite;
         }
 
-		hexPanel.setValues();
+		panel.setValues();
 
 		if (item.type == IAPItem.IAPItemType.Points)
 		{
@@ -370,7 +370,7 @@ public class Shop : MonoBehaviour {
 			Debug.LogError("No itemType selected");
 		}
 		
-		iAPItemPanels.Add(hexPanel);
+		iAPItemPanels.Add(panel);
 
 		itemPanel.transform.localScale = Vector3.one;
 	}

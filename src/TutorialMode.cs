@@ -35,23 +35,23 @@ public class TutorialMode : GameMode
             {
                 // 2π/3 radians is 120°; subtracting 90 gives a z-rotation of 30°, and the second
                 // arrow at 300° gets 210°.
-                float eulerAngle = 2 * Mathf.PI / 3;
+                float angle = 2 * Mathf.PI / 3;
                 float distance = bubblesHandler.spawnRadius - 0.5f;
 
-                arrows[0] = Instantiate(arrow, new Vector3(Mathf.Cos(eulerAngle) * distance,
-                        Mathf.Sin(eulerAngle) * distance, -1), Quaternion.identity) as GameObject;
+                arrows[0] = Instantiate(arrow, new Vector3(Mathf.Cos(angle) * distance,
+                        Mathf.Sin(angle) * distance, -1), Quaternion.identity) as GameObject;
                 arrows[0].transform.parent = transform;
-                arrows[0].transform.Rotate(Vector3.forward * ((eulerAngle * 180 / Mathf.PI) - 90));
-                Debug.Log(eulerAngle * 180 / Mathf.PI - 90);
+                arrows[0].transform.Rotate(Vector3.forward * ((angle * 180 / Mathf.PI) - 90));
+                Debug.Log(angle * 180 / Mathf.PI - 90);
 
                 // Adding π places the second arrow diametrically opposite the first.
-                eulerAngle += Mathf.PI;
+                angle += Mathf.PI;
 
-                arrows[1] = Instantiate(arrow, new Vector3(Mathf.Cos(eulerAngle) * distance,
-                        Mathf.Sin(eulerAngle) * distance, -1), Quaternion.identity) as GameObject;
+                arrows[1] = Instantiate(arrow, new Vector3(Mathf.Cos(angle) * distance,
+                        Mathf.Sin(angle) * distance, -1), Quaternion.identity) as GameObject;
                 arrows[1].transform.parent = transform;
-                arrows[1].transform.Rotate(Vector3.forward * ((eulerAngle * 180 / Mathf.PI) - 90));
-                Debug.Log(eulerAngle * 180 / Mathf.PI - 90);
+                arrows[1].transform.Rotate(Vector3.forward * ((angle * 180 / Mathf.PI) - 90));
+                Debug.Log(angle * 180 / Mathf.PI - 90);
             }
         }
         catch(System.Exception e)
@@ -269,7 +269,7 @@ public class TutorialMode : GameMode
 
         // Spawns two rings of three bubbles, 120° apart. The inner ring sits at 2× blockRadius and
         // the outer ring at twice that.
-        var sprite = BubbleColor.orange;
+        var color = BubbleColor.orange;
         float eulerAngle = 0;
         float distance = bubblesHandler.blockRadius * 2;
 
@@ -279,10 +279,10 @@ public class TutorialMode : GameMode
                 
                 for(int i = 0; i < 6; i++)
                 {
-                    spawn(eulerAngle, distance, sprite).render.color = Color.white;
+                    spawn(eulerAngle, distance, color).render.color = Color.white;
                     // Colour cycles through the first four colour values, starting from orange
                     // each ring.
-                    sprite = (BubbleColor)(((int)sprite + 1) % 4);
+                    color = (BubbleColor)(((int)color + 1) % 4);
 
                     eulerAngle += 360 / 3.0f;
 
@@ -290,7 +290,7 @@ public class TutorialMode : GameMode
                     // outer ring.
                     if(i == 2)
                     {
-                        sprite = BubbleColor.orange;
+                        color = BubbleColor.orange;
                         distance *= 2;
                     }
                 }
@@ -300,14 +300,14 @@ public class TutorialMode : GameMode
                 
                 for(int i = 0; i < 6; i++)
                 {
-                    spawn(eulerAngle, distance, sprite).render.color = Color.white;;
-                    sprite = (BubbleColor)(((int)sprite + 1) % 4);
+                    spawn(eulerAngle, distance, color).render.color = Color.white;;
+                    color = (BubbleColor)(((int)color + 1) % 4);
 
                     eulerAngle += 360 / 3.0f;
 
                     if(i == 2)
                     {
-                        sprite = BubbleColor.orange;
+                        color = BubbleColor.orange;
                         distance *= 2;
                     }
                 }
