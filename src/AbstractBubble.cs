@@ -66,8 +66,7 @@ public class AbstractBubble : MonoBehaviour
 	public static BubbleColor getRandomColor ()
 	{
 		// Picks only from the first four enum values; the int upper bound is exclusive.
-		int rand = Random.Range (0, 4);
-		return (BubbleColor)rand;	
+		return (BubbleColor)Random.Range (0, 4);	
 	}
 	
 	public void setColor (BubbleColor c)
@@ -231,7 +230,7 @@ public class AbstractBubble : MonoBehaviour
 		Vector3 vDiff = myTransform.position - coll.transform.position;
 		
 		// Angle of the contact direction in degrees, moved into 0..360.
-		angle = Mathf.Atan2 (vDiff.y, (myTransform.position - coll.transform.position).x) / Mathf.PI * 180f;
+		angle = Mathf.Atan2 (vDiff.y, vDiff.x) / Mathf.PI * 180f;
 		
 		if (angle < 0) {
 			angle = angle + 360;

@@ -88,7 +88,6 @@ public class Bomb : AbstractBubble
 		destructionSpriteTransform.localScale = newScale;
 		
 		Vector3 oldExpScale = explosionRenderer.transform.localScale;
-		Vector3 newExpScale = new Vector3 (0, 0, oldExpScale.z);
 		
 		// expand the explosion
 		startTime = Time.time;

@@ -95,7 +95,7 @@ public class BubblesHandler : MonoBehaviour {
 	}
 
     public void spawnBomb(Vector3 position) {
-        var bomb = (GameObject) Instantiate(bombDummy, position, Quaternion.identity);
+        var bomb = Instantiate(bombDummy, position, Quaternion.identity);
         bomb.GetComponent<AbstractBubble>().setColor(BubbleColor.bomb);
         if (GameManager.Instance.currentMode.round != null) {
             GameManager.Instance.currentMode.round.logEvent(RoundStats.RoundEventType.SPAWN, bomb.GetComponent<AbstractBubble>().color);
@@ -113,7 +113,7 @@ public class BubblesHandler : MonoBehaviour {
 			lastTouchPos = position;
 			// The first frame of a touch only records where the drag starts and the current angle;
 			// rotation begins on the next frame.
-			offsetAngle = (float)transform.eulerAngles.z;
+			offsetAngle = transform.eulerAngles.z;
 			newAngle = offsetAngle;
 			return;
 		}
@@ -163,16 +163,16 @@ public class BubblesHandler : MonoBehaviour {
 		// A fixed plain color always spawns that color; in auto mode a roll above jokerPossibility
 		// gives a random plain color, and the rest give a joker.
 		if ((spawnColor != BubbleColor.auto && spawnColor < BubbleColor.joker) || (Random.value > GameManager.Instance.jokerPossibility && spawnColor == BubbleColor.auto)) {
-			b = (GameObject) Instantiate(bubbleDummy, spawnPosition, Quaternion.identity);
+			b = Instantiate(bubbleDummy, spawnPosition, Quaternion.identity);
 			b.GetComponent<AbstractBubble>().setColor(spawnColor != BubbleColor.auto ? spawnColor : AbstractBubble.getRandomColor());
 		} else if (spawnColor == BubbleColor.block) {
-			b = (GameObject) Instantiate(blockDummy, spawnPosition, Quaternion.identity);
+			b = Instantiate(blockDummy, spawnPosition, Quaternion.identity);
 			b.GetComponent<AbstractBubble>().setColor(BubbleColor.block);
 		} else if (spawnColor == BubbleColor.bomb) {
-            b = (GameObject)Instantiate(bombDummy, spawnPosition, Quaternion.identity);
+            b = Instantiate(bombDummy, spawnPosition, Quaternion.identity);
             b.GetComponent<AbstractBubble>().setColor(BubbleColor.bomb);
         } else {
-			b = (GameObject) Instantiate(jokerDummy, spawnPosition, Quaternion.identity);
+			b = Instantiate(jokerDummy, spawnPosition, Quaternion.identity);
 			b.GetComponent<AbstractBubble>().setColor(BubbleColor.joker);
 		}
 		
@@ -188,14 +188,12 @@ public class BubblesHandler : MonoBehaviour {
 		List<AbstractBubble> contactingBubbles = getContactingBubbles(transform.position);
 		List<AbstractBubble> connectedBubbles = new List<AbstractBubble>();
 		connectedBubbles = getConnectedBubbles(contactingBubbles, connectedBubbles);
-        int count = 0;
         Vector3 pos = startingBubble != null ? startingBubble.transform.position : Vector3.zero;
         foreach (AbstractBubble b in bubbles) {
             // Placed bubbles that are not in the connected set fall away and score as unconnected.
             if (!connectedBubbles.Contains(b) && b != null && !b.inDestruction && b.hasCollided) {
                     b.StartCoroutine(b.startDestruction((pos - b.transform.position).magnitude / 5f, true, ScoreHandler.SCORETYPE.UNCONNECTED));
                     ScoreHandler.Instance.addToScoreSingle(ScoreHandler.SCORETYPE.UNCONNECTED, b.color);
-                    count++;
             }
         } 
 	}

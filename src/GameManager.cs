@@ -81,7 +81,7 @@ public class GameManager : MonoBehaviour {
             BubblesHandler.Instance.reset(true);
             DestroyImmediate(BubblesHandler.Instance.gameObject);
         }
-        GameObject handler = Instantiate(BubblesHandlerDummy, Vector3.zero, Quaternion.identity) as GameObject;
+        GameObject handler = Instantiate(BubblesHandlerDummy, Vector3.zero, Quaternion.identity);
         outterCircleAnimator = handler.GetComponentInChildren<OutterCircleAnimator>();
         outterCircleAnimator.reset();
         Debug.Log("rounds played: " + PlayerPrefs.GetInt("RoundsPlayed", 0));
@@ -166,8 +166,7 @@ public class GameManager : MonoBehaviour {
         //get the distance from middle of the bubble with the greatest distance to middle of screen
         float distance = 0f;
         if (b != null) {
-            Vector3 v = b.transform.position;
-            distance = v.magnitude;
+            distance = b.transform.position.magnitude;
             // A single placed bubble can only raise the maximum, so no full scan is needed.
             if (distance < currentMaxBubbleDistance) {
                 return;

@@ -20,7 +20,7 @@ public class LogoAnimator : MonoBehaviour
 
     private void setStartPositions()
     {
-        Vector3 position = new Vector3(); ;
+        Vector3 position = new Vector3();
         for (int i = 0; i < bubbles.Count; i++)
         {
             // Spreads bubbles evenly from x = -0.86 to 0.82; with five bubbles the step is 0.42.

@@ -140,7 +140,7 @@ public class MixedMode : GameMode {
 		pos.x += Mathf.Cos (angle) * BubblesHandler.Instance.virtualSpawnRadius;
 		pos.y += Mathf.Sin (angle) * BubblesHandler.Instance.virtualSpawnRadius;
 
-		GameObject newBlock = (GameObject)Instantiate (blockDummy, pos, Quaternion.identity);
+		GameObject newBlock = Instantiate (blockDummy, pos, Quaternion.identity);
 
 		Block block = newBlock.GetComponent<Block> ();
 		blocks.Add (block);
@@ -243,7 +243,7 @@ public class MixedMode : GameMode {
 					// Only plain bubbles and jokers can come loose; blocks and other subclasses
 					// are never dropped here. Bubbles still flying or already being destroyed are
 					// skipped.
-					if (!connected.Contains ((Bubble)b) && !b.inDestruction && b.hasCollided) {
+					if (!connected.Contains (b) && !b.inDestruction && b.hasCollided) {
 						 
 						// Loose bubbles fall with a delay growing with their distance from the
 						// popped group, or from the origin if there is no starting bubble.

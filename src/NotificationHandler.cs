@@ -18,11 +18,9 @@ public class NotificationHandler : MonoBehaviour
 
     void Start()
     {
-        int g = GameManager.Instance.appStartCounter;
-
         // Asks a player who isn't logged in to log in on every third app start, counted by
         // appStartCounter.
-        if (g % 3 == 0 && !SocialPlatformHandler.Instance.isLoggedIn())
+        if (GameManager.Instance.appStartCounter % 3 == 0 && !SocialPlatformHandler.Instance.isLoggedIn())
         {
             SocialPlatformHandler.Instance.showLoginPopUp();
         }

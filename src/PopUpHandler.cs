@@ -113,7 +113,7 @@ public class PopUpHandler : AbstractPopUpHandler
         for (int i = 0; i < Mathf.Min(popUp.buttonTexts.Count, popUp.onClick.Count); i++)
         {
             Button button
-                = Instantiate((GameObject)dummyButton.gameObject).GetComponent<Button>();
+                = Instantiate(dummyButton.gameObject).GetComponent<Button>();
             button.transform.SetParent(buttonPanel.transform);
             button.transform.localScale = Vector3.one;
             button.GetComponentInChildren<Text>().text = popUp.buttonTexts[i];

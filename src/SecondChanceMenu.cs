@@ -111,9 +111,6 @@ public class SecondChanceMenu : MonoBehaviour
 		score.text = StringHelper.addTSDSpace(targetScoreValue.ToString());
 
 		startTime = Time.unscaledTime;
-		duration = 0.2f;
-
-		startTime = Time.unscaledTime;
 		duration = 8.99f;
 		countDown.enabled = true;
 		while(Time.unscaledTime - startTime < duration)
@@ -184,8 +181,7 @@ public class SecondChanceMenu : MonoBehaviour
 		{
 			if(bubble != null && !bubble.inDestruction)
 			{
-				Vector3 bubblePosition = bubble.transform.position;
-				if(bubblePosition.magnitude > BubblesHandler.Instance.maxRadius / 3)
+				if(bubble.transform.position.magnitude > BubblesHandler.Instance.maxRadius / 3)
 				{
 					bubble.StartCoroutine(bubble.startDestruction(0.5f + bubble.transform.position.magnitude/8, true, ScoreHandler.SCORETYPE.SCORELESS));
 				}

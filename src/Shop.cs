@@ -135,8 +135,7 @@ public class Shop : MonoBehaviour {
 	/// </summary>
 	public void initializeSoomla()
 	{
-		StoreEvents.OnMarketItemsRefreshFinished += 
-                new System.Action<List<Soomla.Store.MarketItem>>(onRefreshItems);
+		StoreEvents.OnMarketItemsRefreshFinished += onRefreshItems;
 		StoreEvents.OnSoomlaStoreInitialized += onSoomlaStoreInitialized;
 		StoreEvents.OnCurrencyBalanceChanged += onCurrencyBalanceChanged;
         StoreEvents.OnItemPurchased += onItemPurchased;

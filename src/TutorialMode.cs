@@ -39,7 +39,7 @@ public class TutorialMode : GameMode
                 float distance = bubblesHandler.spawnRadius - 0.5f;
 
                 arrows[0] = Instantiate(arrow, new Vector3(Mathf.Cos(angle) * distance,
-                        Mathf.Sin(angle) * distance, -1), Quaternion.identity) as GameObject;
+                        Mathf.Sin(angle) * distance, -1), Quaternion.identity);
                 arrows[0].transform.parent = transform;
                 arrows[0].transform.Rotate(Vector3.forward * ((angle * 180 / Mathf.PI) - 90));
                 Debug.Log(angle * 180 / Mathf.PI - 90);
@@ -48,7 +48,7 @@ public class TutorialMode : GameMode
                 angle += Mathf.PI;
 
                 arrows[1] = Instantiate(arrow, new Vector3(Mathf.Cos(angle) * distance,
-                        Mathf.Sin(angle) * distance, -1), Quaternion.identity) as GameObject;
+                        Mathf.Sin(angle) * distance, -1), Quaternion.identity);
                 arrows[1].transform.parent = transform;
                 arrows[1].transform.Rotate(Vector3.forward * ((angle * 180 / Mathf.PI) - 90));
                 Debug.Log(angle * 180 / Mathf.PI - 90);
@@ -300,7 +300,7 @@ public class TutorialMode : GameMode
                 
                 for(int i = 0; i < 6; i++)
                 {
-                    spawn(eulerAngle, distance, color).render.color = Color.white;;
+                    spawn(eulerAngle, distance, color).render.color = Color.white;
                     color = (BubbleColor)(((int)color + 1) % 4);
 
                     eulerAngle += 360 / 3.0f;
@@ -332,23 +332,23 @@ public class TutorialMode : GameMode
             (Random.value > GameManager.Instance.jokerPossibility && spawnColor == BubbleColor.auto)
         )
         {
-            new_bubble = (GameObject) Instantiate(bubblesHandler.bubbleDummy, pos, Quaternion.identity);
+            new_bubble = Instantiate(bubblesHandler.bubbleDummy, pos, Quaternion.identity);
             new_bubble.GetComponent<AbstractBubble>().setColor(spawnColor != BubbleColor.auto ?
                     spawnColor : AbstractBubble.getRandomColor());
         }
         else if(spawnColor == BubbleColor.block)
         {
-            new_bubble = (GameObject) Instantiate(bubblesHandler.blockDummy, pos, Quaternion.identity);
+            new_bubble = Instantiate(bubblesHandler.blockDummy, pos, Quaternion.identity);
             new_bubble.GetComponent<AbstractBubble>().setColor(BubbleColor.block);
         }
         else if(spawnColor == BubbleColor.bomb)
         {
-            new_bubble = (GameObject) Instantiate(bubblesHandler.bombDummy, pos, Quaternion.identity);
+            new_bubble = Instantiate(bubblesHandler.bombDummy, pos, Quaternion.identity);
             new_bubble.GetComponent<AbstractBubble>().setColor(BubbleColor.bomb);
         }
         else
         {
-            new_bubble = (GameObject) Instantiate(bubblesHandler.jokerDummy, pos, Quaternion.identity);
+            new_bubble = Instantiate(bubblesHandler.jokerDummy, pos, Quaternion.identity);
             new_bubble.GetComponent<AbstractBubble>().setColor(BubbleColor.joker);
         }
 
