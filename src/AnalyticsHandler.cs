@@ -28,7 +28,7 @@ public class AnalyticsHandler : MonoBehaviour
 		// The "null" default marks a first run, where a random numeric user id is created and
 		// stored once.
 		if (PlayerPrefs.GetString ("UserID", "null") == "null")
-			PlayerPrefs.SetString ("UserID", ((long)(UnityEngine.Random.value * 9223372036854775807L)).ToString ());
+			PlayerPrefs.SetString ("UserID", ((long)(UnityEngine.Random.value * long.MaxValue)).ToString ());
 
 	}
 

@@ -104,8 +104,8 @@ public class ScoreHandler : MonoBehaviour
             case SCORETYPE.SAMECOLOR:
                 return (PlayerPrefs.GetInt("ScoreTypeScore" + type.ToString(), 50) + getColorScore(color)) * multiply;
             case SCORETYPE.UNCONNECTED:
-                // Only colours below 4 score here; other colours add nothing.
-                if ((int)color < 4)  // 水玉ならスコア加算
+                // Only the plain colours, below joker, score here; other colours add nothing.
+                if (color < BubbleColor.joker)  // 水玉ならスコア加算
                 {
                     return (PlayerPrefs.GetInt("ScoreTypeScore" + type.ToString(), 30) + getColorScore(color)) * multiply;
                 }
@@ -138,7 +138,7 @@ public class ScoreHandler : MonoBehaviour
     //----------------------------------------------------------
     private int getColorScore(BubbleColor color)
     {
-        if ((int)color < 4)  // 水玉ならスコア加算
+        if (color < BubbleColor.joker)  // 水玉ならスコア加算
         {
             return PlayerPrefs.GetInt("ColorScore" + color.ToString(), 0);
         }

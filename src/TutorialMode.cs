@@ -328,7 +328,7 @@ public class TutorialMode : GameMode
 
         GameObject new_bubble;
 
-        if((spawnColor != BubbleColor.auto && (int)spawnColor < 4) ||
+        if((spawnColor != BubbleColor.auto && spawnColor < BubbleColor.joker) ||
             (Random.value > GameManager.Instance.jokerPossibility && spawnColor == BubbleColor.auto)
         )
         {
